@@ -371,10 +371,10 @@ namespace HotelCoordinator
                         _sbCombineResult.Append(Core.Audit.SerializeError("No Record Found!", pRequest.TraceId));
                     }
                 }
-                // IsBackground is set after Start, so the thread is briefly a foreground thread.
+                // IsBackground is set before Start, so the cleanup never holds the process open.
                 Thread d = new Thread(DeleteFile.DeleteFiles);
-                d.Start();
                 d.IsBackground = true;
+                d.Start();
             }
             catch (Exception ex)
             {
@@ -476,7 +476,7 @@ namespace HotelCoordinator
                         }
                         catch (Exception ex)
                         {
-                            Core.Audit.Add(SearchRequest.TraceId, Core.EventType.Exception.ToString(), ex.Message, ex.ToString(), "HotelBeds");
+                            Core.Audit.Add(SearchRequest.TraceId, Core.EventType.Exception.ToString(), ex.Message, ex.ToString(), "Travellanda");
                         }
                         break;
                     #endregion
@@ -1115,7 +1115,7 @@ namespace HotelCoordinator
                         }
                         catch (Exception ex)
                         {
-                            Core.Audit.Add(SearchRequest.TraceId, Core.EventType.Exception.ToString(), ex.Message, ex.ToString(), "Yalago");
+                            Core.Audit.Add(SearchRequest.TraceId, Core.EventType.Exception.ToString(), ex.Message, ex.ToString(), "Veturis");
                         }
                         break;
                     #endregion
@@ -1240,13 +1240,16 @@ namespace HotelCoordinator
                     if (string.IsNullOrEmpty(roomRS_AllSupplier.PostCode))
                         roomRS_AllSupplier.PostCode = HotelRoomRSprice.PostCode;
                     // roomTypeAll collects rooms from every supplier. RoomTypes is replaced with
-                    // the whole collection each time, so the array always holds every room merged
-                    // so far.
-                    foreach (RoomsType itemRoom in HotelRoomRSprice.RoomTypes)
+                    // the whole collection each time, under a lock that the other workers share,
+                    // so the array always holds every room merged so far.
+                    lock (roomTypeAll)
                     {
-                        roomTypeAll.Add(itemRoom);
+                        foreach (RoomsType itemRoom in HotelRoomRSprice.RoomTypes)
+                        {
+                            roomTypeAll.Add(itemRoom);
+                        }
+                        roomRS_AllSupplier.RoomTypes = roomTypeAll.ToArray();
                     }
-                    roomRS_AllSupplier.RoomTypes = roomTypeAll.ToArray();
                     // 0 is treated as unset, so the first supplier with a source id keeps it.
                     if (roomRS_AllSupplier.SourceId == 0)
                         roomRS_AllSupplier.SourceId = HotelRoomRSprice.SourceId;

@@ -207,4 +207,40 @@ namespace RateHawkImg
     {
         public string visa_support { get; set; }
     }
+
+    /// <summary>
+    /// The objects below bind only the keys that the program reads; Json.NET skips the others.
+    /// </summary>
+    public class CheckInCheckOut
+    {
+    }
+
+    public class Child
+    {
+    }
+
+    public class Facts
+    {
+        public Electricity electricity { get; set; }
+    }
+
+    public class NameStruct
+    {
+    }
+
+    public class NoShow
+    {
+    }
+
+    public class Pet
+    {
+    }
+
+    public class Region
+    {
+    }
+
+    public class RgExt
+    {
+    }
 }
