@@ -24,7 +24,7 @@ read -r version cluster _ status _ < <(pg_lsclusters -h | head -n 1)
 [ "$status" = online ] || pg_ctlcluster "$version" "$cluster" start
 runuser -u postgres -- psql -qc "CREATE ROLE backend LOGIN PASSWORD 'backend'" 2>/dev/null || true
 runuser -u postgres -- createdb -O backend staticdata 2>/dev/null || true
-PGPASSWORD=backend psql -q -h 127.0.0.1 -U backend -d staticdata -v ON_ERROR_STOP=1 \
+PGPASSWORD=backend PGOPTIONS=--client-min-messages=warning psql -q -h 127.0.0.1 -U backend -d staticdata -v ON_ERROR_STOP=1 \
     -f src/App_Data/schema.sql -f stubs/static-data.sql
 
 if [ "$mode" = test ]; then

@@ -42,7 +42,7 @@ namespace HotelCoordinator
                     result = Core.Audit.SerializeError("Unknown request " + root, string.Empty);
                     break;
             }
-            context.Response.ContentType = "text/xml";
+            context.Response.ContentType = "text/xml; charset=utf-8";
             context.Response.Write(result);
         }
     }
