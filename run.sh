@@ -9,7 +9,7 @@ mode="${1:-test}"
 
 need=()
 command -v mono >/dev/null || need+=(mono-devel)
-command -v pg_ctlcluster >/dev/null || need+=(postgresql)
+compgen -G '/usr/lib/postgresql/*/bin/postgres' >/dev/null || need+=(postgresql)
 if [ "$mode" = start ]; then
     command -v nginx >/dev/null || need+=(nginx)
     command -v fastcgi-mono-server4 >/dev/null || need+=(mono-fastcgi-server4)
