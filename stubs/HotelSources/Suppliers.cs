@@ -71,9 +71,10 @@ namespace HotelSources
         {
             string city = _cityCode(request.Request.HotelCity);
             string hotelId = request.Request.HotelRef?.HotelId;
+            XElement requested = string.IsNullOrEmpty(hotelId) ? null : Hotel(hotelId);
             int nights = Nights(request.Request.StayDateRange);
             foreach (XElement hotel in Inventory.Elements("Hotel").Where(h => (string)h.Attribute("Supplier") == _code && (string)h.Attribute("City") == city
-                && (string.IsNullOrEmpty(hotelId) || h == Hotel(hotelId) || hotelId.Split('|')[0] == (string)h.Attribute("GTHotelId"))))
+                && (string.IsNullOrEmpty(hotelId) || h == requested || hotelId.Split('|')[0] == (string)h.Attribute("GTHotelId"))))
             {
                 HotelStay stay = new HotelStay
                 {
