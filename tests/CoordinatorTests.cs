@@ -68,15 +68,20 @@ namespace Backend.Tests
 
         private static CheckRatesRS CheckRates(decimal markup, int agentId)
         {
+            return Core.Common.Deserialize<CheckRatesRS>(CheckRates(8, markup, agentId));
+        }
+
+        private static string CheckRates(int sourceId, decimal markup, int agentId)
+        {
             CheckRatesRQ request = new CheckRatesRQ
             {
                 TraceId = "rates",
-                Accommodation = Twin(8),
+                Accommodation = Twin(sourceId),
                 Markup = new List<AgentMarkup> { new AgentMarkup { MarkupPercentage = markup } },
                 Agent = new Agent { AgentId = agentId },
                 GeneralInfo = new GeneralInfo { RequestedCurrency = "EUR" }
             };
-            return Core.Common.Deserialize<CheckRatesRS>(Hosted.CheckRates(Core.Common.Serialize(request)));
+            return Hosted.CheckRates(Core.Common.Serialize(request));
         }
 
         [Fact]
@@ -131,8 +136,10 @@ namespace Backend.Tests
             Assert.Contains(request.TraceId + "\tException\t\tNo Supplier Found XYZ", log);
         }
 
-        [Fact]
-        public void Price_merges_the_rooms_of_every_supplier_that_listed_the_hotel()
+        /// <summary>
+        /// A PRICE request for Palm Bay Hotel under the TraceId of a search that listed it.
+        /// </summary>
+        private static HotelSearchRQ SearchedPriceRQ()
         {
             HotelSearchRQ search = SearchRQ("SEARCH", "DXB", 10, "HBS", "DOW");
             Search(search);
@@ -143,6 +150,13 @@ namespace Backend.Tests
             HotelSearchRQ price = SearchRQ("PRICE", "DXB", 10, "HBS", "DOW");
             price.TraceId = search.TraceId;
             price.Request.HotelRef = new HotelRef { HotelId = "1001|HB-5501" };
+            return price;
+        }
+
+        [Fact]
+        public void Price_merges_the_rooms_of_every_supplier_that_listed_the_hotel()
+        {
+            HotelSearchRQ price = SearchedPriceRQ();
 
             HotelRoomRS rooms = Core.Common.Deserialize<HotelRoomRS>(ThreadSearch(price));
 
@@ -171,6 +185,20 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void Price_answers_an_error_at_once_when_every_supplier_merge_fails()
+        {
+            HotelSearchRQ price = SearchedPriceRQ();
+            // With no currency to set, each supplier's merge throws.
+            price.GeneralInfo = null;
+            Stopwatch watch = Stopwatch.StartNew();
+
+            string result = ThreadSearch(price);
+
+            Assert.True(watch.Elapsed < TimeSpan.FromSeconds(20), "a worker whose merge fails must still signal");
+            Assert.Equal(price.TraceId, XElement.Parse(result).Element("TraceId").Value);
+        }
+
+        [Fact]
         public void CheckRates_prices_the_room_for_the_stay()
         {
             CheckRatesRS rates = CheckRates(0, 7);
@@ -189,6 +217,13 @@ namespace Backend.Tests
             Assert.Equal(new[] { 149.05m, 271.00m }, marked.CancelPolicies.CancelPenalties.Select(p => p.AmountPercent.Amount));
             Assert.Equal("271.00", agent1083.TotalAmount);
             Assert.Equal(new[] { 135.50m, 271.00m }, agent1083.CancelPolicies.CancelPenalties.Select(p => p.AmountPercent.Amount));
+        }
+
+        [Fact]
+        public void CheckRates_at_a_supplier_without_check_rates_answers_empty()
+        {
+            // Miki (SourceId 1) has no CheckRates case: nothing is called, and "" comes back.
+            Assert.Equal("", CheckRates(1, 10, 7));
         }
 
         [Fact]

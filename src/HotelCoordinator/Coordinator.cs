@@ -176,21 +176,26 @@ namespace HotelCoordinator
                 // WaitAll blocks until every queued worker has signalled or the timeout passes.
                 // Calls without AllSupplier wait 25 seconds and AllSupplier calls wait 30. On
                 // timeout WaitAll returns false and processing goes on with whatever the workers
-                // had merged by then. WaitAll accepts at most 64 handles, so the mapping list or
-                // the price list must stay within that count.
+                // had merged by then: a worker that finishes later waits for the lock that the
+                // merge below holds. WaitAll accepts at most 64 handles, so the mapping list or
+                // the price list must stay within that count. The handles are disposed only once
+                // every worker has set its own, as a late worker still sets it.
                 if (!pRequest.Request.AllSupplier && _autoevent != null && _autoevent.Length > 0)
                 {
                     bool Status = WaitHandle.WaitAll(_autoevent, TimeSpan.FromSeconds(25));
                     if (!Status)
                     {
                     }
+                    else
+                        Array.ForEach(_autoevent, e => e.Dispose());
                 }
                 else
                 {
-                    if (_autoevent != null && _autoevent.Length > 0)
-                        WaitHandle.WaitAll(_autoevent, new TimeSpan(0, 0, 30));
+                    if (_autoevent != null && _autoevent.Length > 0 && WaitHandle.WaitAll(_autoevent, new TimeSpan(0, 0, 30)))
+                        Array.ForEach(_autoevent, e => e.Dispose());
                 }
                 if (pRequest.EchoToken.ToUpper() == "PRICE")
+                lock (roomTypeAll)
                 {
                     // pick minimum price for particular room
                     roomRS_AllSupplier.RoomTypes = roomRS_AllSupplier.RoomTypes
@@ -257,7 +262,10 @@ namespace HotelCoordinator
                     serializedobj.LoadXml(Core.Common.Serialize<HotelRoomRS>(roomRS_AllSupplier));
                     _sbCombineResult.Append(serializedobj.OuterXml.ToString());
                 }
+                // The suppliers add hotels under a lock on the response, so one that is still
+                // running waits until the merge below is done.
                 if (pRequest.EchoToken.ToUpper() == "SEARCH")
+                lock (response)
                 {
 
                     // An empty search returns an error response instead of an empty hotel list.
@@ -1140,7 +1148,10 @@ namespace HotelCoordinator
                         Core.Audit.Add(SearchRequest.TraceId, Core.EventType.Exception.ToString(), "No Supplier Found " + Pricevalues[0].ToString().ToUpper(), Core.Common.Serialize<HotelSearchRQ>(SearchRequest), "");
                         break;
                 }
+                // Workers merge one at a time, under the lock that ThreadSearch holds while it reads
+                // the merged response.
                 if (!string.IsNullOrEmpty(result))
+                lock (roomTypeAll)
                 {
                     HotelRoomRS HotelRoomRSprice = Core.Common.Deserialize<HotelRoomRS>(result);
                     HotelRoomRSprice.Currency = SearchRequest.GeneralInfo.RequestedCurrency;
@@ -1159,10 +1170,9 @@ namespace HotelCoordinator
                             List<RoomsType> lstrooms = new List<RoomsType>();
                             foreach (var item in rooms)
                             {
-                                // The original amount is rounded to a whole number using the
-                                // decimal default of rounding half to even. Example: 120.50
-                                // becomes 120.
-                                item.OriginalAmount = Math.Round(item.TotalPrice);
+                                // The original amount keeps the supplier total before markup,
+                                // as in search. Example: 120.50 stays 120.50.
+                                item.OriginalAmount = item.TotalPrice;
                                 // Example: 120.50 with a 5 percent markup becomes 126.53, rounded
                                 // to two decimals.
                                 item.TotalPrice = Math.Round(item.TotalPrice + (item.TotalPrice * Markup / 100), 2);
@@ -1240,31 +1250,25 @@ namespace HotelCoordinator
                     if (string.IsNullOrEmpty(roomRS_AllSupplier.PostCode))
                         roomRS_AllSupplier.PostCode = HotelRoomRSprice.PostCode;
                     // roomTypeAll collects rooms from every supplier. RoomTypes is replaced with
-                    // the whole collection each time, under a lock that the other workers share,
-                    // so the array always holds every room merged so far.
-                    lock (roomTypeAll)
+                    // the whole collection each time, so the array always holds every room merged
+                    // so far.
+                    foreach (RoomsType itemRoom in HotelRoomRSprice.RoomTypes)
                     {
-                        foreach (RoomsType itemRoom in HotelRoomRSprice.RoomTypes)
-                        {
-                            roomTypeAll.Add(itemRoom);
-                        }
-                        roomRS_AllSupplier.RoomTypes = roomTypeAll.ToArray();
+                        roomTypeAll.Add(itemRoom);
                     }
+                    roomRS_AllSupplier.RoomTypes = roomTypeAll.ToArray();
                     // 0 is treated as unset, so the first supplier with a source id keeps it.
                     if (roomRS_AllSupplier.SourceId == 0)
                         roomRS_AllSupplier.SourceId = HotelRoomRSprice.SourceId;
                     if (string.IsNullOrEmpty(roomRS_AllSupplier.StarRating))
                         roomRS_AllSupplier.StarRating = HotelRoomRSprice.StarRating;
-                    if (string.IsNullOrEmpty(roomRS_AllSupplier.TimeStamp.ToString()) && string.IsNullOrEmpty(HotelRoomRSprice.TimeStamp.ToString()))
+                    if (roomRS_AllSupplier.TimeStamp == DateTime.MinValue)
                         roomRS_AllSupplier.TimeStamp = HotelRoomRSprice.TimeStamp;
                     if (string.IsNullOrEmpty(roomRS_AllSupplier.TransactionIdentifier))
                         roomRS_AllSupplier.TransactionIdentifier = HotelRoomRSprice.TransactionIdentifier;
-                    if (string.IsNullOrEmpty(roomRS_AllSupplier.Version.ToString()))
+                    if (roomRS_AllSupplier.Version == 0)
                         roomRS_AllSupplier.Version = HotelRoomRSprice.Version;
                 }
-                // Signals ThreadSearch that this supplier is finished. It is reached whether or
-                // not the supplier returned rooms, because an empty result skips only the merge.
-                _autoevent[(int)Pricevalues[2]].Set();
             }
             catch (Exception ex)
             {
@@ -1272,6 +1276,9 @@ namespace HotelCoordinator
             }
             finally
             {
+                // Signals ThreadSearch that this supplier is finished, whether it returned rooms,
+                // none, or a response that the merge above failed on.
+                _autoevent[(int)Pricevalues[2]].Set();
             }
         }
 
@@ -1524,7 +1531,9 @@ namespace HotelCoordinator
             if (pRequest.Markup != null && pRequest.Markup.Count > 0 && pRequest.Markup[0].MarkupPercentage != 0 && pRequest.Agent.AgentId != 1083)
                 Markup = pRequest.Markup[0].MarkupPercentage;
             #endregion
-            // An empty result from a failed or unknown supplier reaches this call.
+            // An empty result from a failed or unknown supplier is returned as it is, as Book does.
+            if (string.IsNullOrEmpty(result))
+                return result;
             var checkrates = Core.Common.Deserialize<CheckRatesRS>(result);
             checkrates.Currency = pRequest.GeneralInfo.RequestedCurrency;
             #region Add Markup for Price
