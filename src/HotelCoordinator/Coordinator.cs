@@ -60,7 +60,7 @@ namespace HotelCoordinator
                     response.Filter.BedType = string.Empty;
                     response.Filter.Meals = string.Empty;
                     response.HotelStays = new List<HotelStay>();
-                    #region Thread poooling
+                    #region Thread pooling
                     // One event per supplier mapping. An empty mapping gives an empty array, and
                     // the wait below is skipped for it.
                     _autoevent = new AutoResetEvent[pRequest.AgentSupplierMapping.Count];
@@ -94,13 +94,12 @@ namespace HotelCoordinator
                         }
                     });
 
-                    string AllSupplier = string.Empty;
                     // Reads the hotel list that a SEARCH call saved under the same TraceId. PRICE
                     // depends on that file to know which suppliers carry the hotel.
-                    AllSupplier = Core.Audit.FetchHotelXml("AllSupplier/RS_" + pRequest.TraceId,"");
+                    string allSupplierXml = Core.Audit.FetchHotelXml("AllSupplier/RS_" + pRequest.TraceId,"");
                     SerializeDeserialize<ArrayOfAllSupplier> ser = new SerializeDeserialize<ArrayOfAllSupplier>();
                     #region Check for Price or Supplier/Markup Mapping Request
-                    var as1 = ser.DeserializeData(AllSupplier);
+                    var allSuppliers = ser.DeserializeData(allSupplierXml);
                     string hotelIdRaw = pRequest.Request.HotelRef.HotelId;
                     string targetHotelName = string.Empty;
 
@@ -125,7 +124,7 @@ namespace HotelCoordinator
                     // The stored name becomes the key that links the same hotel across suppliers.
                     // If nothing matches, the name is null, and the next query then keeps only
                     // stored entries whose name is also null.
-                    targetHotelName = as1.AllSupplier
+                    targetHotelName = allSuppliers.AllSupplier
                         .Where(o =>
                             string.IsNullOrEmpty(hotelIdPrefix)
                                 ? o.HotelCode == hotelIdRaw
@@ -136,7 +135,7 @@ namespace HotelCoordinator
                     // Keeps one entry per name, code and source, so each supplier's code for this
                     // hotel is priced once. Duplicate rows written by repeated searches under the
                     // same TraceId collapse here.
-                    var result = as1.AllSupplier
+                    var result = allSuppliers.AllSupplier
                         .Where(x => x.HotelName == targetHotelName)
                         .GroupBy(x => new { x.HotelName, x.HotelCode, x.SourceId })
                         .Select(g => g.First())
@@ -182,11 +181,7 @@ namespace HotelCoordinator
                 // every worker has set its own, as a late worker still sets it.
                 if (!pRequest.Request.AllSupplier && _autoevent != null && _autoevent.Length > 0)
                 {
-                    bool Status = WaitHandle.WaitAll(_autoevent, TimeSpan.FromSeconds(25));
-                    if (!Status)
-                    {
-                    }
-                    else
+                    if (WaitHandle.WaitAll(_autoevent, TimeSpan.FromSeconds(25)))
                         Array.ForEach(_autoevent, e => e.Dispose());
                 }
                 else
@@ -201,7 +196,7 @@ namespace HotelCoordinator
                     roomRS_AllSupplier.RoomTypes = roomRS_AllSupplier.RoomTypes
                                 .OrderBy(p => p.TotalPrice)
                                 .GroupBy(o => new { o.RoomType, o.CnxPolicy })
-                                .Select(s => s.First()).OrderBy(x => x.TotalPrice).ToList().ToArray();
+                                .Select(s => s.First()).OrderBy(x => x.TotalPrice).ToArray();
 
 
 
@@ -214,13 +209,13 @@ namespace HotelCoordinator
 
                         if (parts.Length > 1 && !string.IsNullOrEmpty(parts[0]))
                         {
-                            int sourceId;
-                            if (int.TryParse(parts[0], out sourceId))
+                            int gtHotelId;
+                            if (int.TryParse(parts[0], out gtHotelId))
                             {
                                 // Runs only when the first segment of HotelId parses as an integer
                                 // and at least two segments exist. That number is the id used for
                                 // the image lookup.
-                                var imageData = GetHotelImagesFromDB(Convert.ToInt32(pRequest.Request.HotelRef.HotelId.Split('|')[0]));
+                                var imageData = GetHotelImagesFromDB(gtHotelId);
 
                                 if (imageData != null && imageData.Rows.Count > 0)
                                 {
@@ -240,7 +235,6 @@ namespace HotelCoordinator
                                     {
                                         // A non-blank image string replaces any images a supplier
                                         // provided.
-                                        roomRS_AllSupplier.Images = new Image[] { };
                                         // RemoveEmptyEntries drops blanks from doubled or trailing
                                         // commas. Example: "a.jpg,,b.jpg," gives two images.
                                         Image[] images = allImages
@@ -260,7 +254,7 @@ namespace HotelCoordinator
                     // Serializing and then reloading through XmlDocument means malformed XML
                     // throws here. The catch below then turns it into an error response.
                     serializedobj.LoadXml(Core.Common.Serialize<HotelRoomRS>(roomRS_AllSupplier));
-                    _sbCombineResult.Append(serializedobj.OuterXml.ToString());
+                    _sbCombineResult.Append(serializedobj.OuterXml);
                 }
                 // The suppliers add hotels under a lock on the response, so one that is still
                 // running waits until the merge below is done.
@@ -272,7 +266,7 @@ namespace HotelCoordinator
                     if (response.HotelStays.Count > 0)
                     {
                         // keep total amount as original amount
-                        response.HotelStays = response.HotelStays.ToList().Select(c =>
+                        response.HotelStays = response.HotelStays.Select(c =>
                         {
                             // OriginalAmount records the supplier total before markup is added
                             // below. This order must be kept, or the original amount would include
@@ -314,12 +308,12 @@ namespace HotelCoordinator
                         {
                             string name = "AllSupplier/RS_" + pRequest.TraceId;
                             // AllSupplier name with traceId
-                            string AllSupplier = Core.Audit.FetchHotelXml("AllSupplier/RS_" + pRequest.TraceId,"");
+                            string allSupplierXml = Core.Audit.FetchHotelXml("AllSupplier/RS_" + pRequest.TraceId,"");
                             // read static file by traceId
                             List<AllSupplier> existingSuppliers = new List<AllSupplier>();
-                            if (!string.IsNullOrEmpty(AllSupplier))
+                            if (!string.IsNullOrEmpty(allSupplierXml))
                             {
-                                existingSuppliers = Core.Common.Deserialize<List<AllSupplier>>(AllSupplier);
+                                existingSuppliers = Core.Common.Deserialize<List<AllSupplier>>(allSupplierXml);
                             }
 
                             existingSuppliers.AddRange(newSuppliers);
@@ -342,31 +336,28 @@ namespace HotelCoordinator
                                                                 .Select(s => s.First()).OrderBy(m => string.IsNullOrEmpty(m.BasicPropertyInfo?.HotelPictures) ? 1 : 0).ThenBy(p => p.TotalAmount).ToList() ?? new List<HotelStay>();
 
                         // If filtering leaves nothing, the unfiltered list is kept.
-                        if (HotelStayList != null && HotelStayList.Count() > 0)
+                        if (HotelStayList != null && HotelStayList.Count > 0)
                             response.HotelStays = HotelStayList;
 
-                        #region Filter Added for BasicAmenaties
+                        #region Filter for BasicAmenities
                         // BasicAmenities starts as an empty string and may be filled by suppliers
                         // during the search. Only amenities that also appear in at least one
                         // hotel's facility list are sent back. If both sides contain an empty
                         // entry, an empty item can survive the intersection.
-                        HashSet<string> suppliersFacilites = new HashSet<string>( //Unique Convert
+                        HashSet<string> hotelFacilities = new HashSet<string>(
                             response.HotelStays
                             .SelectMany(h => (h.BasicPropertyInfo.HotelFacility ?? "")
                                 .Split(',')
                                 .Select(f => f.Trim()))
                         );
 
-                        HashSet<string> hotelFacilites = new HashSet<string>(  //Unique Convert
+                        HashSet<string> filterAmenities = new HashSet<string>(
                             (response.Filter.BasicAmenities ?? "")
                                 .Split(',')
                                 .Select(f => f.Trim())
                         );
 
-                        StringBuilder IntersectedFacilities = new StringBuilder(); // Append Facility Send to FE
-                        IntersectedFacilities.Append(string.Join(",", hotelFacilites.Intersect(suppliersFacilites)));
-                        string strAmenities = IntersectedFacilities.ToString();
-                        response.Filter.BasicAmenities = strAmenities;
+                        response.Filter.BasicAmenities = string.Join(",", filterAmenities.Intersect(hotelFacilities));
                         #endregion
 
                         response.Currency = pRequest.GeneralInfo.RequestedCurrency;
@@ -380,9 +371,9 @@ namespace HotelCoordinator
                     }
                 }
                 // IsBackground is set before Start, so the cleanup never holds the process open.
-                Thread d = new Thread(DeleteFile.DeleteFiles);
-                d.IsBackground = true;
-                d.Start();
+                Thread cleanup = new Thread(DeleteFile.DeleteFiles);
+                cleanup.IsBackground = true;
+                cleanup.Start();
             }
             catch (Exception ex)
             {
@@ -564,7 +555,7 @@ namespace HotelCoordinator
                         break;
                     #endregion
 
-                    #region RateHawk New Hotel
+                    #region RateHawk Hotel
                     case "RHK":
                         try
                         {
@@ -747,10 +738,10 @@ namespace HotelCoordinator
                     case "SMY":
                         try
                         {
-                            HotelSources.SmyRooms serviceObj = new HotelSources.SmyRooms();
+                            HotelSources.SmyRooms SmyRooms = new HotelSources.SmyRooms();
 
                                 if (!string.IsNullOrEmpty(SearchRequest.Request.HotelCity.SmyRoomsCode) && SearchRequest.Request.HotelRef == null)
-                                    serviceObj.Search(SearchRequest, ref response);
+                                    SmyRooms.Search(SearchRequest, ref response);
                         }
                         catch (Exception ex)
                         {
@@ -773,9 +764,6 @@ namespace HotelCoordinator
             {
                 Core.Audit.Add(SearchRequest.TraceId, Core.EventType.Exception.ToString(), ex.Message, ex.ToString(), "");
             }
-            finally
-            {
-            }
         }
         /// <summary>
         /// Thread-pool worker for PRICE. It calls one supplier for one hotel code, marks up the
@@ -790,7 +778,7 @@ namespace HotelCoordinator
                 System.Web.HttpContext.Current = SearchRequest.context;
                 // The value is a supplier code or a numeric SourceId. PRICE queues SourceIds, so
                 // both forms are matched.
-                switch (Pricevalues[0].ToString())//Switch-Case by Supplier for Price
+                switch (Pricevalues[0].ToString())
                 {
 
                     #region Miki Hotel
@@ -801,7 +789,7 @@ namespace HotelCoordinator
                             // An empty hotel code leaves result empty, so nothing is merged for
                             // this supplier.
                             if (!string.IsNullOrEmpty(Pricevalues[3].ToString()))
-                                result = Miki.Price((HotelBookingEngine.HotelSearchRQ)Pricevalues[1], Pricevalues[3].ToString());
+                                result = Miki.Price((HotelSearchRQ)Pricevalues[1], Pricevalues[3].ToString());
                         }
                         catch (Exception ex)
                         {
@@ -855,7 +843,7 @@ namespace HotelCoordinator
                         break;
                     #endregion
 
-                    #region Hotelbed New Hotel
+                    #region Hotelbeds Hotel
                     case "HBS": case "8":
                         HotelSources.Hotelbeds Hotelbed = new HotelSources.Hotelbeds();
                         try
@@ -906,7 +894,7 @@ namespace HotelCoordinator
                         try
                         {
                             if (!string.IsNullOrEmpty(Pricevalues[3].ToString()))
-                                result = DOTW.Price((HotelBookingEngine.HotelSearchRQ)Pricevalues[1], Pricevalues[3].ToString());
+                                result = DOTW.Price((HotelSearchRQ)Pricevalues[1], Pricevalues[3].ToString());
                         }
                         catch (Exception ex)
                         {
@@ -960,7 +948,7 @@ namespace HotelCoordinator
                         break;
                     #endregion
 
-                    #region RateHawk New Hotel
+                    #region RateHawk Hotel
                     case "RHK": case "63":
                         HotelSources.RateHawk RHK = new HotelSources.RateHawk();
                         try
@@ -981,7 +969,7 @@ namespace HotelCoordinator
                         try
                         {
                             if (!string.IsNullOrEmpty(Pricevalues[3].ToString()))
-                                result = WebbedsSunHotels.Price((HotelBookingEngine.HotelSearchRQ)Pricevalues[1], Pricevalues[3].ToString());
+                                result = WebbedsSunHotels.Price((HotelSearchRQ)Pricevalues[1], Pricevalues[3].ToString());
                         }
                         catch (Exception ex)
                         {
@@ -1072,7 +1060,7 @@ namespace HotelCoordinator
                         try
                         {
                             if (!string.IsNullOrEmpty(Pricevalues[3].ToString()))
-                                result = HotelsPro.Price((HotelBookingEngine.HotelSearchRQ)Pricevalues[1], Pricevalues[3].ToString());
+                                result = HotelsPro.Price((HotelSearchRQ)Pricevalues[1], Pricevalues[3].ToString());
                         }
                         catch (Exception ex)
                         {
@@ -1289,7 +1277,7 @@ namespace HotelCoordinator
         {
             string result = string.Empty;
             // Routes by numeric SourceId. A SourceId with no case leaves result empty.
-            switch (Convert.ToString(pRequest.Accommodation.SourceId.ToString()))
+            switch (pRequest.Accommodation.SourceId.ToString())
             {
 
                 #region Travco Hotel
@@ -1646,7 +1634,7 @@ namespace HotelCoordinator
                     break;
                 #endregion
 
-                #region Hoteltelbed New Hotel
+                #region Hotelbeds Hotel
                 case "8":
                     HotelSources.Hotelbeds Hotelbed = new HotelSources.Hotelbeds();
                     try
@@ -1744,7 +1732,7 @@ namespace HotelCoordinator
                     break;
                 #endregion
 
-                #region RateHawk New Hotel
+                #region RateHawk Hotel
                 case "63":
                     HotelSources.RateHawk RHK = new HotelSources.RateHawk();
                     try
@@ -1992,7 +1980,7 @@ namespace HotelCoordinator
                     break;
                 #endregion
 
-                #region Hotelbeds New Hotel
+                #region Hotelbeds Hotel
                 case "8":
                     HotelSources.Hotelbeds Hotelbed = new HotelSources.Hotelbeds();
                     try
@@ -2090,7 +2078,7 @@ namespace HotelCoordinator
                     break;
                 #endregion
 
-                #region RateHawk New Hotel
+                #region RateHawk Hotel
                 case "63":
                     HotelSources.RateHawk RHK = new HotelSources.RateHawk();
                     try
@@ -2261,7 +2249,7 @@ namespace HotelCoordinator
         /// </summary>
         private DataTable GetHotelImagesFromDB(int GTHotelId)
         {
-            HotelBookingEngine.HotelStaticData _hInfo = new HotelBookingEngine.HotelStaticData();
+            HotelStaticData _hInfo = new HotelStaticData();
             return _hInfo.GetHotelImages(GTHotelId);
         }
     }
